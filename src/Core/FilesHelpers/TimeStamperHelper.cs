@@ -28,11 +28,6 @@ namespace DranoTra.Core.FilesHelpers
 					//first sample
 					samples.Add(sample);
 				}
-				else if (index == timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples.Count - 1)
-				{
-					//last sample save file
-					SaveTimeStampedToFile(samples, folder.FullName);
-				}
 				else
 				{
 					//all other samples
@@ -47,6 +42,11 @@ namespace DranoTra.Core.FilesHelpers
 						samples = new List<SampleDefinition>();
 					}
 					samples.Add(sample);
+				}
+				if (index == timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples.Count - 1)
+				{
+					//last sample save file
+					SaveTimeStampedToFile(samples, folder.FullName);
 				}
 			}
 			for (var index = 0; index < timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths.Count; index++)
