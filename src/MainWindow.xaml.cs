@@ -1,9 +1,7 @@
 using AutoUpdaterDotNET;
 using DranoTra.Core.FilesHelpers;
 using DranoTra.Core.SamplesSupplier;
-using DranoTra.Data.BusinessObjects.Bases;
 using DranoTra.DemoSamples;
-using DranoTra.DependencyProperties;
 using DranoTra.ValueConverters;
 using LiveCharts.Wpf;
 using Ookii.Dialogs.Wpf;
