@@ -1,6 +1,7 @@
 using DranoTra.Core.FilesHelpers;
 using DranoTra.Core.SamplesSupplier;
 using DranoTra.Core.Stats;
+using DranoTra.DemoSamples;
 using DranoTra.Utils;
 using System;
 using System.IO;
@@ -135,6 +136,18 @@ namespace DranoTra.Tests
             Assert.True(File.Exists(card.Path("NOTIME", "1.csv")));
             Assert.Single(DatedFilesHelper.GetDatedSamplesFilesFromRootFolder(copy));
             Assert.Single(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(copy));
+        }
+
+        [Fact]
+        public void DemoRecording_CopiedAndBrowsedGivesOneDayAndOneBlock()
+        {
+            var copy = DirectoryHelper.GetCopyFromTempFolder(new DemoSampleDefinition { SubFolder = "Exemple" }.FolderName);
+
+            Assert.Equal(1, RelocateNoTimeToAutoMovedHelper.Relocate(copy));
+            var day = Assert.Single(DatedFilesHelper.GetDatedSamplesFilesFromRootFolder(copy));
+            day.PopulateSamples();
+            Assert.Equal(100, day.SampleSupplierResult.Samples.Count);
+            Assert.Equal(60, Assert.Single(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(copy)).SampleSupplierResult.Samples.Count);
         }
     }
 }
