@@ -291,7 +291,8 @@ namespace DranoTra
 
         public void ClearNotDatedSamplesFilesBlocks()
         {
-            NotDatedSamplesFilesBlocks?.Clear();
+            // A new empty list, so the bound browser is told and drops the old blocks.
+            NotDatedSamplesFilesBlocks = new List<NotDatedSamplesFilesBlockSupplier>();
         }
 
         public void PlotSamples(ISamplesSupplier samplesSupplier)

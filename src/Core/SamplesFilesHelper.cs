@@ -319,7 +319,11 @@ namespace DranoTra.Core
                     foreach (FileInfo file in files)
                     {
                         string newName = Path.Combine(directoryTimestamped.FullName, file.Name);
+                        // A stamped file's ignore marker goes with it, so its block stays stamped.
+                        FileInfo ignoreMarker = new FileInfo(file.FullName + FILE_IGNORE_EXTENSION);
                         file.MoveTo(newName);
+                        if (ignoreMarker.Exists)
+                            ignoreMarker.MoveTo(newName + FILE_IGNORE_EXTENSION);
                     }
                 }
 
@@ -348,14 +352,9 @@ namespace DranoTra.Core
                 // one hour after StartDate.
                 item.DateTime = timeStamperViewModel.StartDate.Value.AddSeconds(i * 5);
 
-                // With a single sample, the first branch adds it and nothing is ever saved.
                 if (i == 0)
                 {
                     currentSamples.Add(item);
-                }
-                else if (i == timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples.Count - 1)
-                {
-                    SaveTimeStampedToFile(currentSamples, directoryTimestamped.FullName);
                 }
                 else
                 {
@@ -370,15 +369,20 @@ namespace DranoTra.Core
 
                     currentSamples.Add(item);
                 }
+
+                // The last sample, already added, closes the last day's file.
+                if (i == timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples.Count - 1)
+                {
+                    SaveTimeStampedToFile(currentSamples, directoryTimestamped.FullName);
+                }
             }
 
             for (int i = 0; i < timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths.Count; i++)
             {
                 string oldPath = new FileInfo(timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths[i]).FullName;
                 FileInfo fi = new FileInfo(oldPath + FILE_IGNORE_EXTENSION);
-                // Create returns an open stream that is not closed here; the marker's existence is
-                // all CompleteBlock checks.
-                fi.Create();
+                // The marker's existence is all CompleteBlock checks.
+                fi.Create().Dispose();
             }
         }
 

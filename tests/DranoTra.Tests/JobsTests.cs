@@ -100,7 +100,6 @@ namespace DranoTra.Tests
         {
             using var card = new Card();
             card.Undated("NOTIME/1.csv", 5);
-            RelocateNoTimeToAutoMovedHelper.Relocate(card.Root);
             var block = Assert.Single(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(card.Root));
             Assert.Throws<InvalidOperationException>(() => TimeStamperHelper.Stamp(new TimeStamperViewModel(block)));
 
@@ -111,6 +110,14 @@ namespace DranoTra.Tests
             Assert.StartsWith(card.Path("TIMESTAMPED"), days[0].FilePath);
             days.ForEach(x => x.PopulateSamples());
             Assert.Equal(new[] { 50, 55, 0, 5, 10 }, days.OrderBy(x => x.StartDateTime).SelectMany(x => x.SampleSupplierResult.Samples).Select(x => x.DateTime.Second));
+            Assert.Empty(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(card.Root));
+
+            // The older one-class form stamps the same way, and the markers move with their files.
+            Core.SamplesFilesHelper.TimeStamper(new TimeStamperViewModel(block) { StartDate = new DateTime(2026, 12, 1, 23, 59, 50) });
+            var lastDay = DatedFilesHelper.GetDatedSamplesFilesFromRootFolder(card.Root).Single(x => x.StartDateTime.Day == 2);
+            lastDay.PopulateSamples();
+            Assert.Equal(new[] { 0, 5, 10 }, lastDay.SampleSupplierResult.Samples.Select(x => x.DateTime.Second));
+            Assert.Equal(1, RelocateNoTimeToAutoMovedHelper.Relocate(card.Root));
             Assert.Empty(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(card.Root));
         }
     }

@@ -34,6 +34,18 @@ namespace DranoTra.Tests
         }
 
         [Fact]
+        public void OlderRelocation_MovesIgnoreMarkersWithTheirFiles()
+        {
+            using var card = new Card();
+            card.Undated("NOTIME/1.csv", 2);
+            card.Write("NOTIME/1.csv.ignore", "");
+
+            Assert.Equal(1, Core.SamplesFilesHelper.RelocateNotimeToAutoMoved(card.Root));
+
+            Assert.Empty(NotDatedFilesHelper.EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(card.Root));
+        }
+
+        [Fact]
         public void AutoMovedSubfolders_OnlyThoseNamedLikeAStampAreScanned()
         {
             using var card = new Card();

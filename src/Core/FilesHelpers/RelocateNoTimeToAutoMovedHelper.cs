@@ -48,7 +48,13 @@ namespace DranoTra.Core.FilesHelpers
 					foreach (var fileToRelocate in notDatedFilesToRelocate)
 					{
 						var newFullPath = Path.Combine(relocateDir.FullName, fileToRelocate.Name);
+						// A stamped file's ignore marker goes with it, so its block stays stamped.
+						var ignoreMarker = new FileInfo(fileToRelocate.FullName + FilesHelpers.FileHelpersConstants.FILE_IGNORE_EXTENSION);
 						fileToRelocate.MoveTo(newFullPath);
+						if (ignoreMarker.Exists)
+						{
+							ignoreMarker.MoveTo(newFullPath + FilesHelpers.FileHelpersConstants.FILE_IGNORE_EXTENSION);
+						}
 					}
 				}
 				// The result is enumerated again here, and after the moves the folder no longer
