@@ -82,15 +82,15 @@ namespace DranoTra.Core
             List<DatedSamplesFileSupplier> fromRootFolder = GetDatedSamplesFilesFromSpecificFolder(rootFolderPath);
             datedSamplesFilesSuppliers.AddRange(fromRootFolder);
 
-            DirectoryInfo directoryAutoMoved = new DirectoryInfo(Path.Combine(rootFolderPath, FOLDER_TIMESTAMPED));
-            if (directoryAutoMoved.Exists)
+            DirectoryInfo directoryTimestamped = new DirectoryInfo(Path.Combine(rootFolderPath, FOLDER_TIMESTAMPED));
+            if (directoryTimestamped.Exists)
             {
-                List<DirectoryInfo> autoMovedSubFolders = directoryAutoMoved.GetDirectories().ToList();
-                Regex autoMovedSubFolderName = new Regex(SUBFOLDER_MANAGED_REGEX, RegexOptions.CultureInvariant | RegexOptions.Compiled);
-                foreach (DirectoryInfo subFolder in autoMovedSubFolders.Where(x => autoMovedSubFolderName.IsMatch(x.Name.ToLower())).ToList())
+                List<DirectoryInfo> timestampedSubFolders = directoryTimestamped.GetDirectories().ToList();
+                Regex timestampedSubFolderName = new Regex(SUBFOLDER_MANAGED_REGEX, RegexOptions.CultureInvariant | RegexOptions.Compiled);
+                foreach (DirectoryInfo subFolder in timestampedSubFolders.Where(x => timestampedSubFolderName.IsMatch(x.Name.ToLower())).ToList())
                 {
-                    List<DatedSamplesFileSupplier> fromAutoMovedSubFolders = GetDatedSamplesFilesFromSpecificFolder(subFolder.FullName);
-                    datedSamplesFilesSuppliers.AddRange(fromAutoMovedSubFolders);
+                    List<DatedSamplesFileSupplier> fromTimestampedSubFolders = GetDatedSamplesFilesFromSpecificFolder(subFolder.FullName);
+                    datedSamplesFilesSuppliers.AddRange(fromTimestampedSubFolders);
                 }
             }
             return datedSamplesFilesSuppliers;
@@ -125,11 +125,9 @@ namespace DranoTra.Core
 
         public static List<NotDatedSamplesFilesBlockSupplier> GetNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(string rootFolder)
         {
-            List<NotDatedSamplesFilesBlockSupplier> result = new List<NotDatedSamplesFilesBlockSupplier>();
-
             // A missing NOTIME folder yields an empty list rather than an error, because the file
             // lookup checks Exists.
-            result = GetNotDatedSamplesFilesBlockFromSpecificFolder(Path.Combine(rootFolder, FOLDER_NOTIME), rootFolder).ToList();
+            List<NotDatedSamplesFilesBlockSupplier> result = GetNotDatedSamplesFilesBlockFromSpecificFolder(Path.Combine(rootFolder, FOLDER_NOTIME), rootFolder).ToList();
 
             DirectoryInfo directoryAutoMoved = new DirectoryInfo(Path.Combine(rootFolder, FOLDER_NOTIME, FOLDER_AUTO_MOVED));
             if (directoryAutoMoved.Exists)
@@ -350,7 +348,7 @@ namespace DranoTra.Core
                 SampleDefinition item = timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples[i];
                 // Samples are assumed 5 seconds apart from the start date; e.g. sample 720 falls
                 // one hour after StartDate.
-                item.DateTime = timeStamperViewModel.StartDate.Value.AddSeconds(i * 5);
+                item.DateTime = timeStamperViewModel.StartDate.Value.AddSeconds(i * BaseSamplesSupplier.SAMPLE_PERIOD_SECONDS);
 
                 if (i == 0)
                 {

@@ -7,10 +7,10 @@ namespace DranoTra.Core.Anomaly
 	{
 		public string Caption { get; private set; }
 		public string Description { get; private set; }
-		public BaseAnomaly(string caption, string descritpion)
+		public BaseAnomaly(string caption, string description)
 		{
 			Caption = caption;
-			Description = descritpion;
+			Description = description;
 		}
 	}
 }

@@ -24,8 +24,8 @@ namespace DranoTra.Core.FilesHelpers
 		public const string FILE_IGNORE_EXTENSION = ".ignore";
 
 		/// <summary>
-		/// Same pattern as the inline regexes in NotDatedFilesHelper: yyyy-MM-dd_HH-mm-ss followed
-		/// by one or two digits, as DateTime "f" produces in Relocate.
+		/// Names of the AUTO_MOVED subfolders: yyyy-MM-dd_HH-mm-ss followed by one or two digits, as
+		/// DateTime "f" produces in Relocate.
 		/// </summary>
 		public const string SUBFOLDER_MANAGED_REGEX = "^\\d{4}-(?<months>0[1-9]|1[0-2])-(?<days>0[1-9]|1[0-9]|2[0-9]|3[0-1])_(?<hours>0[0-9]|1[0-9]|2[0-3])-(?<minutes>0[0-9]|[1-5][0-9])-[0-9]{2}-[0-9]{1,2}$";
 	}

@@ -28,7 +28,7 @@ namespace DranoTra.Core.FilesHelpers
 					// Names match the regex only when made of digits, so int.Parse sees digits
 					// only; an empty "".csv would match and make the parse throw, as would a
 					// number larger than int.MaxValue.
-					filesInfo = filesInfo.Where((FileInfo x) => dayFileRegex.IsMatch(x.Name.ToLower())).OrderBy((FileInfo x) => int.Parse(Path.GetFileNameWithoutExtension(x.Name))).ToList();
+					filesInfo = filesInfo.Where(x => dayFileRegex.IsMatch(x.Name.ToLower())).OrderBy(x => int.Parse(Path.GetFileNameWithoutExtension(x.Name))).ToList();
 				}
 				return filesInfo;
 			}
@@ -45,18 +45,17 @@ namespace DranoTra.Core.FilesHelpers
 
 		public static List<NotDatedSamplesFilesBlockSupplier> EnumerateNotDatedSamplesFilesBlockFromRootFolderAndSubFolders(string rootFolder)
 		{
-			var finalBlocks = new List<NotDatedSamplesFilesBlockSupplier>();
 			// Blocks found directly in NOTIME come first, then those from each archive subfolder
 			// in enumeration order.
-			finalBlocks = GetNotDatedSamplesFilesBlockFromSpecificFolder(Path.Combine(rootFolder, "NOTIME"), rootFolder).ToList();
-			var autoMovedDirectory = new DirectoryInfo(Path.Combine(rootFolder, "NOTIME", "AUTO_MOVED"));
+			var finalBlocks = GetNotDatedSamplesFilesBlockFromSpecificFolder(Path.Combine(rootFolder, FileHelpersConstants.FOLDER_NOTIME), rootFolder).ToList();
+			var autoMovedDirectory = new DirectoryInfo(Path.Combine(rootFolder, FileHelpersConstants.FOLDER_NOTIME, FileHelpersConstants.FOLDER_AUTO_MOVED));
 			if (autoMovedDirectory.Exists)
 			{
 				var subFolders = autoMovedDirectory.GetDirectories().ToList();
-				var autoMovedSubFolderName = new Regex("^\\d{4}-(?<months>0[1-9]|1[0-2])-(?<days>0[1-9]|1[0-9]|2[0-9]|3[0-1])_(?<hours>0[0-9]|1[0-9]|2[0-3])-(?<minutes>0[0-9]|[1-5][0-9])-[0-9]{2}-[0-9]{1,2}$", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+				var autoMovedSubFolderName = new Regex(FileHelpersConstants.SUBFOLDER_MANAGED_REGEX, RegexOptions.Compiled | RegexOptions.CultureInvariant);
 				// Only subfolders named like the timestamps written by Relocate are scanned; any
 				// other folder under AUTO_MOVED is left alone.
-				foreach (var subFolder in subFolders.Where((DirectoryInfo x) => autoMovedSubFolderName.IsMatch(x.Name.ToLower())).ToList())
+				foreach (var subFolder in subFolders.Where(x => autoMovedSubFolderName.IsMatch(x.Name.ToLower())).ToList())
 				{
 					var filesBlocks = GetNotDatedSamplesFilesBlockFromSpecificFolder(subFolder.FullName, rootFolder);
 					finalBlocks.AddRange(filesBlocks);
@@ -77,7 +76,7 @@ namespace DranoTra.Core.FilesHelpers
 				var files = GetNotDatedSamplesFilesFromFolder(folderPath).ToList();
 				if (files.Count() > 0)
 				{
-					var currentBlock = null as NotDatedSamplesFilesBlockSupplier;
+					NotDatedSamplesFilesBlockSupplier currentBlock = null;
 					var fileStartedNumber = -1;
 					for (var index = 0; index < files.Count(); index++)
 					{
@@ -155,18 +154,18 @@ namespace DranoTra.Core.FilesHelpers
 		{
 			try
 			{
-				var monitorDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, "NOTIME"));
+				var monitorDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, FileHelpersConstants.FOLDER_NOTIME));
 				if (monitorDirectory.Exists)
 				{
 					if (GetNotDatedSamplesFilesFromFolder(monitorDirectory.FullName).Any())
 					{
 						return true;
 					}
-					var autoMovedDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, "NOTIME", "AUTO_MOVED"));
+					var autoMovedDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, FileHelpersConstants.FOLDER_NOTIME, FileHelpersConstants.FOLDER_AUTO_MOVED));
 					if (autoMovedDirectory.Exists)
 					{
 						var subFolders = autoMovedDirectory.GetDirectories().ToList();
-						var autoMovedSubFolderName = new Regex("^\\d{4}-(?<months>0[1-9]|1[0-2])-(?<days>0[1-9]|1[0-9]|2[0-9]|3[0-1])_(?<hours>0[0-9]|1[0-9]|2[0-3])-(?<minutes>0[0-9]|[1-5][0-9])-[0-9]{2}-[0-9]{1,2}$", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+						var autoMovedSubFolderName = new Regex(FileHelpersConstants.SUBFOLDER_MANAGED_REGEX, RegexOptions.Compiled | RegexOptions.CultureInvariant);
 						foreach (var subFolder in subFolders.Where(x => autoMovedSubFolderName.IsMatch(x.Name.ToLower())).ToList())
 						{
 							if (GetNotDatedSamplesFilesFromFolder(subFolder.FullName).Any())

@@ -14,11 +14,11 @@ namespace DranoTra.Core.FilesHelpers
 		{
 			try
 			{
-				var notTimeDir = new DirectoryInfo(Path.Combine(rootFolderPath, FilesHelpers.FileHelpersConstants.FOLDER_NOTIME));
+				var notTimeDir = new DirectoryInfo(Path.Combine(rootFolderPath, FileHelpersConstants.FOLDER_NOTIME));
 				var notDatedFilesToRelocate = NotDatedFilesHelper.GetNotDatedSamplesFilesFromFolder(notTimeDir.FullName);
 				if (notDatedFilesToRelocate.Count() > 0)
 				{
-					var autoMovedDir = new DirectoryInfo(Path.Combine(notTimeDir.FullName, FilesHelpers.FileHelpersConstants.FOLDER_AUTO_MOVED));
+					var autoMovedDir = new DirectoryInfo(Path.Combine(notTimeDir.FullName, FileHelpersConstants.FOLDER_AUTO_MOVED));
 					try
 					{
 						if (!autoMovedDir.Exists)
@@ -28,7 +28,7 @@ namespace DranoTra.Core.FilesHelpers
 					}
 					catch (Exception exCreateDir)
 					{
-						throw new Exception("Une erreur a été rencontrée lors de la création du dossier '" + FilesHelpers.FileHelpersConstants.FOLDER_AUTO_MOVED + "', la carte est-elle en lecture seule ?" + Environment.NewLine + exCreateDir.Message, exCreateDir);
+						throw new Exception("Une erreur a été rencontrée lors de la création du dossier '" + FileHelpersConstants.FOLDER_AUTO_MOVED + "', la carte est-elle en lecture seule ?" + Environment.NewLine + exCreateDir.Message, exCreateDir);
 					}
 					// The format matches SUBFOLDER_MANAGED_REGEX, so the moved files are found
 					// again by the block scan.
@@ -49,11 +49,11 @@ namespace DranoTra.Core.FilesHelpers
 					{
 						var newFullPath = Path.Combine(relocateDir.FullName, fileToRelocate.Name);
 						// A stamped file's ignore marker goes with it, so its block stays stamped.
-						var ignoreMarker = new FileInfo(fileToRelocate.FullName + FilesHelpers.FileHelpersConstants.FILE_IGNORE_EXTENSION);
+						var ignoreMarker = new FileInfo(fileToRelocate.FullName + FileHelpersConstants.FILE_IGNORE_EXTENSION);
 						fileToRelocate.MoveTo(newFullPath);
 						if (ignoreMarker.Exists)
 						{
-							ignoreMarker.MoveTo(newFullPath + FilesHelpers.FileHelpersConstants.FILE_IGNORE_EXTENSION);
+							ignoreMarker.MoveTo(newFullPath + FileHelpersConstants.FILE_IGNORE_EXTENSION);
 						}
 					}
 				}

@@ -1,5 +1,6 @@
 using CsvHelper;
 using CsvHelper.Configuration;
+using DranoTra.Core.SamplesSupplier;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,7 +23,7 @@ namespace DranoTra.Core.FilesHelpers
 			{
 				var sample = timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.SampleSupplierResult.Samples[index];
 				// StartDate.Value throws when no start date was chosen.
-				sample.DateTime = timeStamperViewModel.StartDate.Value.AddSeconds(index * 5);
+				sample.DateTime = timeStamperViewModel.StartDate.Value.AddSeconds(index * BaseSamplesSupplier.SAMPLE_PERIOD_SECONDS);
 				if (index == 0)
 				{
 					//first sample
@@ -52,7 +53,7 @@ namespace DranoTra.Core.FilesHelpers
 			for (var index = 0; index < timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths.Count; index++)
 			{
 				//indique que le fichier fait partie des fichiers déjà horodatés, celui-ci ne sera plus proposé pour horodatage			
-				var oldFileInfo = new FileInfo(new FileInfo(timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths[index]).FullName + FileHelpersConstants.FILE_IGNORE_EXTENSION);
+				var oldFileInfo = new FileInfo(timeStamperViewModel.NotDatedSamplesFilesBlockSupplier.FilePaths[index] + FileHelpersConstants.FILE_IGNORE_EXTENSION);
 				// The empty ".ignore" marker makes CompleteBlock skip these files in later scans.
 				oldFileInfo.Create().Dispose();
 			}
