@@ -154,10 +154,10 @@ namespace DranoTra.Core.FilesHelpers
 		{
 			try
 			{
-				var monitorDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, FileHelpersConstants.FOLDER_NOTIME));
-				if (monitorDirectory.Exists)
+				var noTimeDirectory = new DirectoryInfo(Path.Combine(rootFolderPath, FileHelpersConstants.FOLDER_NOTIME));
+				if (noTimeDirectory.Exists)
 				{
-					if (GetNotDatedSamplesFilesFromFolder(monitorDirectory.FullName).Any())
+					if (GetNotDatedSamplesFilesFromFolder(noTimeDirectory.FullName).Any())
 					{
 						return true;
 					}
