@@ -61,7 +61,7 @@ namespace DranoTra
         private Color TEMPERATURE_COLOR = Color.FromArgb(0xFF, 0xfe, 0xc0, 0x7); //#fec107 (amber)
         private Color RELATIVE_HUMIDITY_COLOR = Colors.DodgerBlue;
 
-        private List<DatedSamplesFileSupplier> _samplesFiles;
+        private List<DatedSamplesFileSupplier> _datedSamplesFiles;
 
         private List<NotDatedSamplesFilesBlockSupplier> _notDatedSamplesFilesBlocks;
 
@@ -139,10 +139,10 @@ namespace DranoTra
 
         public List<DatedSamplesFileSupplier> DatedSamplesFiles
         {
-            get { return _samplesFiles; }
+            get { return _datedSamplesFiles; }
             private set
             {
-                _samplesFiles = value;
+                _datedSamplesFiles = value;
                 NotifyPropertyChanged();
             }
         }
@@ -428,7 +428,7 @@ namespace DranoTra
                 // Math.Max keeps the ticks from going negative, which the DateTime constructor
                 // would reject when the axis shows values left of zero. "t" shows only the time of
                 // day.
-                Formatter = (Func<double, string>)((value) => new DateTime((long)(Math.Max(0, value) * TimeSpan.FromHours(1).Ticks)).ToString("t"));
+                Formatter = value => new DateTime((long)(Math.Max(0, value) * TimeSpan.FromHours(1).Ticks)).ToString("t");
                 // Set last, so it names the supplier only once its data is fully on the chart.
                 CurrentlyPlottedSampleSupplier = samplesSupplier;
 
@@ -485,7 +485,7 @@ namespace DranoTra
                 Position = AxisPosition.RightTop,
                 Separator = new Separator { IsEnabled = false },
             };
-            axisRelativeHumidity = new LiveCharts.Wpf.Axis
+            axisRelativeHumidity = new Axis
             {
                 Title = MEASURE_TITLE_HUMIDITY, 
                 Foreground = new SolidColorBrush(RELATIVE_HUMIDITY_COLOR),
@@ -548,11 +548,11 @@ namespace DranoTra
         /// Stops the watch and logs the elapsed time. Without the restart flag it stays stopped, so
         /// the last call in PlotSamples ends the timing.
         /// </summary>
-        private void DisplayStopWatchTime(Stopwatch sw, string msg, bool restartStoWatch = false)
+        private void DisplayStopWatchTime(Stopwatch sw, string msg, bool restartStopWatch = false)
         {
             sw.Stop();
             Console.WriteLine(string.Format("{0} in {1} ms.", msg, sw.ElapsedMilliseconds));
-            if (restartStoWatch)
+            if (restartStopWatch)
             {
                 sw.Restart();
             }
@@ -564,25 +564,25 @@ namespace DranoTra
         /// </summary>
         private List<SerieVisibility> PopulateSeriesVisibilityList(AxesCollection yAxisCollection)
         {
-            var Result = new List<SerieVisibility>();
+            var result = new List<SerieVisibility>();
             foreach (var axis in yAxisCollection)
             {
                 var serieVisibility = new SerieVisibility(axis.Title, Visibility.Visible);
                 serieVisibility.VisibilityChanged += SerieVisibility_VisibilityChanged;
-                Result.Add(serieVisibility);
+                result.Add(serieVisibility);
             }
-            return Result;
+            return result;
         }
 
         private void SerieVisibility_VisibilityChanged(object sender, EventArgs e)
         {
-            var serieVisibilty = sender as SerieVisibility;
+            var serieVisibility = sender as SerieVisibility;
             // With nothing plotted yet, the change only stays in the list, and PlotSamples applies
             // it when the next file is drawn.
-            var lineSerie = SeriesCollection?.FirstOrDefault(x => x.Title == serieVisibilty.Title);
+            var lineSerie = SeriesCollection?.FirstOrDefault(x => x.Title == serieVisibility.Title);
             if (lineSerie != null)
             {
-                ((LineSeries)lineSerie).Visibility = serieVisibilty.Visibility;
+                ((LineSeries)lineSerie).Visibility = serieVisibility.Visibility;
             }
         }
         #endregion
