@@ -147,7 +147,7 @@ namespace DranoTra
             try
             {
                 _lastBrowsedFolder = path;
-                var relocatedrecordsMessage = string.Empty;
+                var relocatedRecordsMessage = string.Empty;
                 Int32 relocatedRecordsCount;
                 if (autoRelocateNoTimeFiles)
                 {
@@ -155,7 +155,7 @@ namespace DranoTra
                     {
                         // For example, 3 relocated files give "3 fichiers sans horodatage ont été
                         // déplacés…", and exactly 1 gives the singular sentence.
-                        relocatedrecordsMessage = $"{Environment.NewLine}{Environment.NewLine}{(relocatedRecordsCount > 1 ? $"{relocatedRecordsCount} fichiers sans horodatage ont été déplacés pour nettoyer le dossier." : "Un fichier sans horodatage a été déplacé pour nettoyer le dossier.")}";
+                        relocatedRecordsMessage = $"{Environment.NewLine}{Environment.NewLine}{(relocatedRecordsCount > 1 ? $"{relocatedRecordsCount} fichiers sans horodatage ont été déplacés pour nettoyer le dossier." : "Un fichier sans horodatage a été déplacé pour nettoyer le dossier.")}";
                     }
                 }
                 await MainViewModel.PopulateSamplesFilesFromRootFolder(path);
@@ -172,7 +172,7 @@ namespace DranoTra
                             // With a single block, Items.Count - 1 is 0. The selection raises
                             // SelectionChanged, and that handler does the plotting.
                             NotDatedSamplesFilesBlocksLV.SelectedIndex = NotDatedSamplesFilesBlocksLV.Items.Count - 1;
-                            DisplayMessage.DisplayInfo(this, $"Un seul enregistrement a été détecté.{Environment.NewLine}{Environment.NewLine}L'enregistrement (sans horodatage) a été sélectionné automatiquement.{relocatedrecordsMessage}");
+                            DisplayMessage.DisplayInfo(this, $"Un seul enregistrement a été détecté.{Environment.NewLine}{Environment.NewLine}L'enregistrement (sans horodatage) a été sélectionné automatiquement.{relocatedRecordsMessage}");
                             return;
                         }
 
@@ -181,13 +181,12 @@ namespace DranoTra
                         // the item itself.
                         var longestNotDatedSample = MainViewModel.NotDatedSamplesFilesBlocks.OrderBy(x => x.Duration).Last();
                         NotDatedSamplesFilesBlocksLV.SelectedValue = longestNotDatedSample;
-                        DisplayMessage.DisplayInfo(this, $"{MainViewModel.NotDatedSamplesFilesBlocks.Count} enregistrements sans horodatage ont été détectés.{Environment.NewLine}{Environment.NewLine}L'enregistrement le plus long a été sélectionné automatiquement.{relocatedrecordsMessage}");
+                        DisplayMessage.DisplayInfo(this, $"{MainViewModel.NotDatedSamplesFilesBlocks.Count} enregistrements sans horodatage ont été détectés.{Environment.NewLine}{Environment.NewLine}L'enregistrement le plus long a été sélectionné automatiquement.{relocatedRecordsMessage}");
                         return;
                     }
                     else
                     {
-                        var max = MainViewModel.DatedSamplesFiles.Max(x => x.StartDateTime);
-                        var maxDate = max.Date;
+                        var maxDate = MainViewModel.DatedSamplesFiles.Max(x => x.StartDateTime).Date;
                         // When the newest date is already selected, assigning it again raises no
                         // SelectedDatesChanged, so the plot has to be requested explicitly;
                         // otherwise the assignment below raises the event, and the event handler
@@ -208,11 +207,11 @@ namespace DranoTra
                         // 1 means exactly one dated file and no undated block.
                         if (MainViewModel.DatedSamplesFiles.Count + MainViewModel.NotDatedSamplesFilesBlocks.Count == 1)
                         {
-                            DisplayMessage.DisplayInfo(this, $"Un seul enregistrement a été trouvé.{Environment.NewLine}{Environment.NewLine}Il date du {maxDate.ToLongDateString()} et a été sélectionné automatiquement.{relocatedrecordsMessage}");
+                            DisplayMessage.DisplayInfo(this, $"Un seul enregistrement a été trouvé.{Environment.NewLine}{Environment.NewLine}Il date du {maxDate.ToLongDateString()} et a été sélectionné automatiquement.{relocatedRecordsMessage}");
                             return;
                         }
 
-                        DisplayMessage.DisplayInfo(this, $"{MainViewModel.DatedSamplesFiles.Count + MainViewModel.NotDatedSamplesFilesBlocks.Count} enregistrements ont été trouvés.{Environment.NewLine}{Environment.NewLine}L'enregistrement avec horodatage le plus récent ({maxDate.ToLongDateString()}) a été sélectionné automatiquement.{relocatedrecordsMessage}");
+                        DisplayMessage.DisplayInfo(this, $"{MainViewModel.DatedSamplesFiles.Count + MainViewModel.NotDatedSamplesFilesBlocks.Count} enregistrements ont été trouvés.{Environment.NewLine}{Environment.NewLine}L'enregistrement avec horodatage le plus récent ({maxDate.ToLongDateString()}) a été sélectionné automatiquement.{relocatedRecordsMessage}");
 
                         return;
                     }
@@ -245,11 +244,11 @@ namespace DranoTra
         private RelayCommand _exportImageCommand;
         public System.Windows.Input.ICommand ExportImageCommand => _exportImageCommand ?? (_exportImageCommand = new RelayCommand(param => ExecuteExportImageCommand(param), param => CanExecuteExportImageCommand()));
         private RelayCommand _copyImageCommand;
-        public System.Windows.Input.ICommand CopyImageCommand => _copyImageCommand ?? (_copyImageCommand = new RelayCommand(param => ExecuteCopyImageCommand(param), param => CanExecuteExecuteCopyImageCommand()));
+        public System.Windows.Input.ICommand CopyImageCommand => _copyImageCommand ?? (_copyImageCommand = new RelayCommand(param => ExecuteCopyImageCommand(param), param => CanExecuteCopyImageCommand()));
         private RelayCommand _printCommand;
-        public System.Windows.Input.ICommand PrintCommand => _printCommand ?? (_printCommand = new RelayCommand(param => ExecutePrintCommand(param), param => CanExecuteExecutePrintCommand()));
+        public System.Windows.Input.ICommand PrintCommand => _printCommand ?? (_printCommand = new RelayCommand(param => ExecutePrintCommand(param), param => CanExecutePrintCommand()));
         private RelayCommand _horodateCommand;
-        public System.Windows.Input.ICommand HorodateCommand => _horodateCommand ?? (_horodateCommand = new RelayCommand(param => ExecuteHorodateCommand(param), param => CanExecuteExecuteHorodateCommand()));
+        public System.Windows.Input.ICommand HorodateCommand => _horodateCommand ?? (_horodateCommand = new RelayCommand(param => ExecuteHorodateCommand(param), param => CanExecuteHorodateCommand()));
         private RelayCommand _loadDemoSampleCommand;
         public System.Windows.Input.ICommand LoadDemoSampleCommand => _loadDemoSampleCommand ?? (_loadDemoSampleCommand = new RelayCommand(param => ExecuteLoadDemoSampleCommand(param), param => CanExecuteLoadDemoSampleCommand()));
 
@@ -312,8 +311,8 @@ namespace DranoTra
             {
                 var dlg = new Microsoft.Win32.OpenFileDialog
                 {
-                    DefaultExt = "CSV",
-                    Filter = "Mivito Aeris data files|*.CSV"
+                    DefaultExt = MainViewModel.FILE_EXTENSION,
+                    Filter = MainViewModel.FILE_DIALOG_FILTER
                 };
 
                 // Show open file dialog box
@@ -361,7 +360,7 @@ namespace DranoTra
             }
         }
 
-        private Boolean CanExecuteExecuteCopyImageCommand()
+        private Boolean CanExecuteCopyImageCommand()
         {
             return MainViewModel.CurrentlyPlottedSampleSupplier != null;
         }
@@ -391,7 +390,7 @@ namespace DranoTra
             }
         }
 
-        private Boolean CanExecuteExecutePrintCommand()
+        private Boolean CanExecutePrintCommand()
         {
             return MainViewModel.CurrentlyPlottedSampleSupplier != null;
         }
@@ -399,7 +398,7 @@ namespace DranoTra
         {
             Print();
         }
-        private Boolean CanExecuteExecuteHorodateCommand()
+        private Boolean CanExecuteHorodateCommand()
         {
             return true;
         }
